@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 
-public class StateMachine : MonoBehaviour
+public partial class StateMachine : MonoBehaviour
 {
     private State _currentState;
     [SerializeField] private float maxTime = 20;
@@ -25,8 +25,6 @@ public class StateMachine : MonoBehaviour
     [SerializeField] private GameObject currentKey;
     private BoxCollider2D currentKeyColllider;
     private SpriteRenderer currentKeyRend;
-
-    public List<KeyY> keysInMap;
 
     public GameObject CurrentKey { set
         {

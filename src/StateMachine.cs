@@ -2,24 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 
-public class StateMachine : MonoBehaviour
+public partial class StateMachine : MonoBehaviour
 {
     protected GameObject _pathfindingEnemy;
-    public State CurrentState { get; set; }
-
-    public PreGameState PreGameState { get; private set; }
-    public PauseMenuState PauseMenuState { get; private set; }
-    public DreamModeState DreamModeState { get; private set; }
-    public NightmareModeState NightmareModeState { get; private set; }
-    public GameMenuState GameMenuState { get; private set; }
 
     public List<KeyY> keysInMap = new List<KeyY>() {};
     [SerializeField]
     private List<Gate> allGates = new List<Gate>();
-
-
-    [SerializeField]
-    private Gate gate;
 
     [SerializeField]
     
@@ -30,36 +19,17 @@ public class StateMachine : MonoBehaviour
     [SerializeField]
     private MeterButtons meter;
 
-    public GameObject CurrentKey;
-
     public bool isPaused;
-	public bool IsDreamMode = true;
 
-    public int CollectedKeys { get; set; }
     public int AmountOfKeysInMap;
-
-    private void Awake()
-    {
-        // All states are created in Awake, so CurrentState is set before the first Update calls
-        // LateUpdate.
-        PreGameState = new PreGameState(this);
-        PauseMenuState = new PauseMenuState(this);
-        DreamModeState = new DreamModeState(this);
-        NightmareModeState = new NightmareModeState(this);
-        GameMenuState = new GameMenuState(this);
-        CurrentState = PreGameState;
-
-        CurrentState.OnEnter();
-    }
 
     // Update is called once per frame
     void Update()
     {
 
-        // Keys are recounted every frame from those registered. OnPlayerEnteredGate compares
-        // CollectedKeys with this count.
+        // Keys are recounted every frame from those registered; the meter below is set from this
+        // count.
         AmountOfKeysInMap = keysInMap.Count;
-        CurrentState.LateUpdate();
 
         // The vignette settings are fetched again every frame from the vignette object's volume.
         vignette.GetComponent<PostProcessVolume>().profile.TryGetSettings(out vg);
@@ -75,29 +45,6 @@ public class StateMachine : MonoBehaviour
             vg.intensity.value -= 1E-2f;
         }
     }
-    public GameObject PathfindingEnemy
-    {
-        get { return _pathfindingEnemy; }
-        set { _pathfindingEnemy = value; }
-    }
-
-    public void OnPlayerEnteredGate()
-    {
-        // The gate stays shut until collected keys reach the map count. With no keys in the map, 0
-        // against 0 passes at once.
-        if (CollectedKeys < AmountOfKeysInMap)
-            return;
-
-               // Only dream mode leads to nightmare mode. In any other state this does nothing.
-               if (CurrentState == DreamModeState)
-               {
-                   gate.SwitchSpriteToNightmare();
-        
-                   TransitToState(NightmareModeState);
-        
-               }
-    }
-
     public void TransitToState(State state)
     {
         // The old state exits before the switch and the new one enters after it, so OnEnter sees
