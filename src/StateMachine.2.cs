@@ -461,12 +461,11 @@ public partial class StateMachine : MonoBehaviour
 
         public override void LateUpdate()
         {
-            if (Input.anyKey)
+            // Only a new key press leaves, so the key that opened this screen does not close it.
+            if (Input.anyKeyDown)
             {
                 if (!didPressAnyKey)
                 {
-                    // Input.anyKey is still true on the first frame after the intro, so a key held
-                    // across screens can skip the controls screen immediately.
                     TransitTo(_context.idle_dream);
                     didPressAnyKey = true;
                 }
