@@ -30,6 +30,7 @@ public class Collidable : MonoBehaviour
         {
             Destroy(other.gameObject);
             stateMachine.CollectedKeys += 1;
+            KeySpawner.keyAmount -= 1;
         }
         
     }
@@ -77,8 +78,9 @@ public class Collidable : MonoBehaviour
 
     private void HandleKey()
     {
-        // Each hit lowers this local count by one with no floor. The value is then copied over the
-        // state machine's count.
+        // Each hit costs one of the keys the state machine counts, with no floor; below zero the
+        // state machine takes it as the loss.
+        CurrentKeyAmount = stateMachine.CollectedKeys;
         CurrentKeyAmount -= 1;
         stateMachine.CollectedKeys = CurrentKeyAmount;
         canGetKnockedBack = false;

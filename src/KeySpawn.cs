@@ -23,8 +23,7 @@ public class KeySpawn : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // A key spawns only while keyAmount is below 1. This class never lowers it again after a
-        // spawn.
+        // A key spawns only while keyAmount is below 1; a pickup lowers it again (Collidable).
         if (keyAmount < 1)
         {
             timer += Time.deltaTime;
