@@ -130,7 +130,7 @@ public class Level
             l.keys.Add(Key(Obj("Key", 2 + i, 0.5f, "Key"), m, keyUI).GetComponent<SpriteRenderer>());
         var template = Obj("Key", 0, 0, "Key");
         template.SetActive(false);
-        l.spawnPoints = new[] { Obj("SpawnPoint", 5, 2.5f).transform, Obj("SpawnPoint", 8, 2.5f).transform };
+        l.spawnPoints = new[] { Obj("SpawnPoint", -2, 2.5f).transform, Obj("SpawnPoint", -4, 2.5f).transform };
         Wire(spawner, "playerTransform", playerObject.transform, "SpawnPoints", l.spawnPoints, "KeyPrefab", Key(template, m, keyUI).gameObject);
 
         var gateObject = Obj("Gate", 12, 1);
@@ -144,7 +144,7 @@ public class Level
         Box(enemy, 1, 1);
         Box(enemy, 1.2f, 1.2f).isTrigger = true;
         enemy.AddComponent<Seeker>();
-        Add<EnemyPathfindingAIScript>(enemy, "playerTransform", playerObject.transform, "playerRigidbody2D", body, "stateMachine", m, "speed", 600f);
+        Add<EnemyPathfindingAIScript>(enemy, "playerTransform", playerObject.transform, "playerRigidbody2D", body, "stateMachine", m, "speed", 400f);
         var head = Obj("EnemyHead", 30, 1.2f, "EnemyHead");
         Box(head, 0.8f, 0.4f).isTrigger = true;
         head.transform.SetParent(enemy.transform);
