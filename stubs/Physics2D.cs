@@ -56,8 +56,8 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Vector2 gravity = new Vector2(0, -9.81f);
-        public static float friction = 0.4f;
+        private static readonly Vector2 gravity = new Vector2(0, -9.81f);
+        private const float friction = 0.4f;
         private static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) =>

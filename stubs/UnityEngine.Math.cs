@@ -39,10 +39,9 @@ namespace UnityEngine
         public override string ToString() => $"({x:0.0}, {y:0.0})";
     }
 
+    /// <summary>Rotations are carried, never applied: the scripts only hand one on.</summary>
     public struct Quaternion
     {
-        public float x, y, z, w;
-        public static Quaternion identity => new Quaternion { w = 1 };
     }
 
     public struct Bounds
@@ -115,6 +114,5 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetTrigger(string name) => parameters[name] = true;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
     }
 }
