@@ -32,6 +32,7 @@ public class Level
     public EndGameWindowUI win, lose;
     public MeterButtons meter;
     public Grain grain;
+    public readonly List<(string name, Image panel, List<TMP_Text> texts)> screens = new List<(string, Image, List<TMP_Text>)>();
     public Vignette vignette;
     public DepthOfField depthOfField;
 
@@ -69,13 +70,9 @@ public class Level
     public string Status()
     {
         string Text(TMP_Text t) => t.enabled ? "\"" + t.text + "\"" : "hidden";
-        var screens = new List<string>();
-        if (introPanel.enabled) screens.Add("intro");
-        if (controlsPanel.enabled) screens.Add("controls");
-        if (winPanel.enabled) screens.Add($"win [{yourTime.text} | {bestTime.text}]");
-        if (losePanel.enabled) screens.Add("lose");
+        var shown = screens.Where(s => s.panel.enabled).Select(s => $"{s.name} [{string.Join(" | ", s.texts.Where(t => t.enabled).Select(t => t.text))}]").ToList();
         var key = GameObject.Find("Key(Clone)");
-        return $"{machine.CurrentState.GetType().Name} | screens: {(screens.Count > 0 ? string.Join(", ", screens) : "none")}"
+        return $"{machine.CurrentState.GetType().Name} | screens: {(shown.Count > 0 ? string.Join(", ", shown) : "none")}"
             + $" | keys {Text(keyText)} | score {Text(scoreText)} | timer {timer.value:0.00}{(timerImages[0].enabled ? "" : " hidden")}"
             + $" | player {player.transform.position} | enemy {enemy.transform.position} {(enemy.activeSelf ? "active" : "inactive")}"
             + $" | gate {gate.sprite.name} | sprites {string.Join(", ", sprites.Select(s => s.sprite.name))}"
@@ -110,10 +107,10 @@ public class Level
         var scoreUI = Add<ScoreTextUI>(l.scoreText.gameObject, "text", l.scoreText);
         var intro = Screen<IntroScreenUI>("Intro", out l.introPanel, "texts", new List<TMP_Text> { Text("IntroText", "Collect ten keys and reach the gate. Press any key.") });
         var controls = Screen<IntroScreenUI>("Controls", out l.controlsPanel, "texts", new List<TMP_Text> { Text("ControlsText", "Left/Right to move, Space to jump. Press any key.") });
-        l.lose = Screen<LoseScreenUI>("LoseScreen", out l.losePanel);
+        l.lose = Screen<LoseScreenUI>("Lose", out l.losePanel);
         l.yourTime = Text("YourTime", "", false);
         l.bestTime = Text("BestTime", "", false);
-        l.win = Screen<WinScreenUI>("WinScreen", out l.winPanel, "yourScoreText", l.yourTime, "bestScoreText", l.bestTime);
+        l.win = Screen<WinScreenUI>("Win", out l.winPanel, "yourScoreText", l.yourTime, "bestScoreText", l.bestTime);
         l.keyText = Text("KeyText", "");
         l.keyAnimator = l.keyText.gameObject.AddComponent<Animator>();
         var keyUI = Add<KeyUI>(l.keyText.gameObject, "anim", l.keyAnimator, "text", l.keyText);
@@ -223,13 +220,17 @@ public class Level
         panel = g.AddComponent<Image>();
         panel.enabled = false;
         var screen = Add<T>(g, fields.Concat(new object[] { "panelImage", panel }).ToArray());
-        foreach (var t in fields.OfType<List<TMP_Text>>().SelectMany(list => list)) t.enabled = false;
+        var texts = fields.OfType<List<TMP_Text>>().SelectMany(list => list).ToList();
+        texts.ForEach(t => t.enabled = false);
         if (screen is EndGameWindowUI)
         {
             var buttons = new[] { "Restart", "Quit" }.Select(b => Obj(b, 0, 0).AddComponent<Button>()).ToArray();
             foreach (var b in buttons) b.gameObject.SetActive(false);
-            Wire(screen, "restartButton", buttons[0], "quitButton", buttons[1], "sprievodnyText", Text(name + "Text", name == "WinScreen" ? "You escaped!" : "The nightmare caught you.", false));
+            texts.Add(Text(name + "Text", name == "Win" ? "You escaped!" : "The nightmare caught you.", false));
+            texts.AddRange(fields.OfType<TMP_Text>());
+            Wire(screen, "restartButton", buttons[0], "quitButton", buttons[1], "sprievodnyText", texts[0]);
         }
+        Current.screens.Add((name, panel, texts));
         return screen;
     }
 
