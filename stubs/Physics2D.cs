@@ -25,9 +25,10 @@ namespace UnityEngine
         {
             get
             {
-                for (var t = transform; t; t = t.parent)
-                    if (t.GetComponent<Rigidbody2D>()) return t.GetComponent<Rigidbody2D>();
-                return null;
+                Rigidbody2D body = null;
+                for (var t = transform; t && !body; t = t.parent)
+                    body = t.GetComponent<Rigidbody2D>();
+                return body;
             }
         }
     }
@@ -125,13 +126,12 @@ namespace UnityEngine
             }
 
             var now = new HashSet<(Collider2D, Collider2D)>();
+            var bodies = colliders.Select(c => c.attachedRigidbody).ToList();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    var ra = a.attachedRigidbody;
-                    var rb = b.attachedRigidbody;
-                    if ((a.isTrigger || b.isTrigger) && (ra || rb) && ra != rb && Overlap(a.bounds, b.bounds))
+                    if ((a.isTrigger || b.isTrigger) && (bodies[i] || bodies[j]) && bodies[i] != bodies[j] && Overlap(a.bounds, b.bounds))
                         now.Add((a, b));
                 }
             foreach (var (a, b) in now)
