@@ -76,7 +76,7 @@ public class Level
             + $" | keys {Text(keyText)} | score {Text(scoreText)} | timer {timer.value:0.00}{(timerImages[0].enabled ? "" : " hidden")}"
             + $" | player {player.transform.position} | enemy {enemy.transform.position} {(enemy.activeSelf ? "active" : "inactive")}"
             + $" | gate {gate.sprite.name} | sprites {string.Join(", ", sprites.Select(s => s.sprite.name))}"
-            + $" | spawned key {(key ? key.transform.position.ToString() : "none")} | camera {(vcam.activeSelf ? vcam.name : "Main Camera")}";
+            + $" | spawned key {(key ? key.transform.position.ToString() : "none")} | camera {(vcam.activeSelf ? vcam : camera).name}";
     }
 
     private static void Build()
