@@ -96,6 +96,7 @@ public partial class StateMachine : MonoBehaviour
         {
             playedBefore = false;
         }
+        CurrentKey = currentKey;
         _currentState = introState;
         _currentState.OnEnter();
     }
@@ -215,8 +216,8 @@ public partial class StateMachine : MonoBehaviour
         scoreText.EnsureTextIsEnabled();
         ToggleGrainEffect(false);
 
-        // currentKeyColllider and currentKeyRend are filled by the CurrentKey setter; a key
-        // assigned only in the inspector leaves them null.
+        // currentKeyColllider and currentKeyRend are filled by the CurrentKey setter; Awake passes
+        // a key assigned in the inspector through it too.
         if (currentKey)
         {
             currentKeyColllider.enabled = true;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The jobs played on the start program's scene, then the rules they rest on.</summary>
@@ -105,6 +106,27 @@ public class GameTests
         Assert.False(l.grain.active || l.enemy.activeSelf);
         Assert.True(l.keys.All(k => k.enabled) && spawned.GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(new[] { "SkyDream", "TreeDream" }, l.sprites.Select(s => s.sprite.name));
+    }
+
+    [Fact]
+    public void J3_AKeyTheSceneGivesAsCurrentSwitchesWithThePhases()
+    {
+        Load();
+        var build = SceneManager.scenes[0];
+        SceneManager.scenes = new Action[] { () =>
+        {
+            build();
+            typeof(StateMachine).GetField("currentKey", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Level.Current.machine, Level.Current.keys[7].gameObject);
+        } };
+        SceneManager.LoadScene(0);
+        var l = Level.Current;
+        StopEnemy(l);
+        l.player.KeySpawner.keyAmount = 1;
+        var collider = l.keys[7].GetComponent<BoxCollider2D>();
+        PlayUntil(l, () => State(l) == "Idle_Nightmare");
+        Assert.False(collider.enabled);
+        PlayUntil(l, () => State(l) == "Idle_Dream");
+        Assert.True(collider.enabled);
     }
 
     [Fact]
