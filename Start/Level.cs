@@ -94,7 +94,7 @@ public class Level
         var playerAnimator = playerObject.AddComponent<Animator>();
         var feet = new[] { -0.4f, 0.4f }.Select(x => Obj("Foot", x, 0).transform).ToArray();
         foreach (var foot in feet) foot.SetParent(playerObject.transform);
-        var spawner = Add<KeySpawn>(Obj("KeySpawn", 0, 0), "stateMachine", m);
+        var spawner = Add<KeySpawn>(Obj("KeySpawn", 0, 0), "stateMachine", m, "distanceFromKey", 1.5f);
         l.player = Add<PlayerControler>(playerObject, "MoveSpeed", 5f, "JumpFroce", 8f, "CheckPointLeft", feet[0], "CheckPointRight", feet[1],
             "RayLength", 0.1f, "GroundLayer", (LayerMask)(1 << ground), "animator", playerAnimator, "KeySpawner", spawner, "stateMachine", m);
 

@@ -7,6 +7,7 @@ public class KeySpawn : MonoBehaviour
     public GameObject KeyPrefab;
     public int keyAmount;
     float timer;
+    [SerializeField]
     private float distanceFromKey;
     [SerializeField]
     private StateMachine stateMachine;
