@@ -23,7 +23,7 @@ public partial class StateMachine : MonoBehaviour
     [SerializeField] private Gate gate;
 
     [SerializeField] private GameObject currentKey;
-    private BoxCollider2D currentKeyColllider;
+    private BoxCollider2D currentKeyCollider;
     private SpriteRenderer currentKeyRend;
 
     public GameObject CurrentKey { set
@@ -31,7 +31,7 @@ public partial class StateMachine : MonoBehaviour
             currentKey = value;
             if (currentKey)
             {
-                currentKeyColllider = value.GetComponent<BoxCollider2D>();
+                currentKeyCollider = value.GetComponent<BoxCollider2D>();
                 currentKeyRend = value.GetComponent<SpriteRenderer>();
             }
         } }
@@ -216,11 +216,11 @@ public partial class StateMachine : MonoBehaviour
         scoreText.EnsureTextIsEnabled();
         ToggleGrainEffect(false);
 
-        // currentKeyColllider and currentKeyRend are filled by the CurrentKey setter; Awake passes
+        // currentKeyCollider and currentKeyRend are filled by the CurrentKey setter; Awake passes
         // a key assigned in the inspector through it too.
         if (currentKey)
         {
-            currentKeyColllider.enabled = true;
+            currentKeyCollider.enabled = true;
             currentKeyRend.enabled = true;
 
         }
@@ -251,7 +251,7 @@ public partial class StateMachine : MonoBehaviour
         scoreText.EnsureTextIsEnabled();
         if (currentKey)
         {
-            currentKeyColllider.enabled = false;
+            currentKeyCollider.enabled = false;
             currentKeyRend.enabled = false;
         }
 
