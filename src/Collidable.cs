@@ -45,7 +45,7 @@ public class Collidable : MonoBehaviour
   
         if (other.gameObject.CompareTag("Enemy") && canGetKnockedBack)
         {
-            Vector2 direction = (Vector2)(other.transform.position - transform.position);
+            Vector2 direction = other.transform.position - transform.position;
             direction = -direction.normalized;
 
             // The push goes away from the enemy horizontally, up to 4 times the direction, with a
@@ -60,7 +60,7 @@ public class Collidable : MonoBehaviour
         
          if (other.gameObject.CompareTag("EnemyHead") && canGetKnockedBack)
          {
-            Vector2 direction = (Vector2)(other.transform.position - transform.position);
+            Vector2 direction = other.transform.position - transform.position;
             direction = -direction.normalized;
 
             // A head hit always pushes toward +x by 0.25, whatever side the player is on. Only the

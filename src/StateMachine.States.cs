@@ -345,7 +345,7 @@ public partial class StateMachine : MonoBehaviour
         {
             if (sc < PlayerPrefs.GetInt("TimeScore"))
             {
-                newSc = (int)scoreTime;
+                newSc = sc;
                 PlayerPrefs.SetInt("TimeScore", (int)newSc);
             }
             else
@@ -359,7 +359,7 @@ public partial class StateMachine : MonoBehaviour
         float minutes2;
 
         // Same mm:ss split as above, applied to the stored best time.
-        if ((int)newSc < 60)
+        if (newSc < 60)
         {
             seconds2 = newSc;
             minutes2 = 0;
