@@ -93,9 +93,9 @@ public class EnemyPathfindingAIScript : MonoBehaviour
         }
 
 
-    // The ground test casts the collider's box 0.1 downward and checks only the PlayableGround
-    // layer.
-    RaycastHit2D isGrounded = Physics2D.BoxCast(coll.bounds.center, coll.bounds.size, 0f, Vector2.down, 0.1f, 1 << LayerMask.NameToLayer("PlayableGround"));
+    // The ground test casts the collider's box jumpChechOffset (0.1) downward and checks only the
+    // PlayableGround layer.
+    RaycastHit2D isGrounded = Physics2D.BoxCast(coll.bounds.center, coll.bounds.size, 0f, Vector2.down, jumpChechOffset, 1 << LayerMask.NameToLayer("PlayableGround"));
 
     //Direction calculation
     Vector2 direction = ((Vector2)path.vectorPath[currentWayPoint] - rb2d.position).normalized;
