@@ -42,7 +42,7 @@ public partial class StateMachine : MonoBehaviour
         // or below 0.3.
         if(vg.intensity.value > meter.currentHealth/100.0f)
         {
-            vg.intensity.value -= 1E-2f;
+            vg.intensity.value -= 0.01f;
         }
     }
     public void TransitToState(State state)
