@@ -58,7 +58,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J1_IntroThenControlsUntilTheNextPressThenDream()
+    public void IntroThenControlsUntilTheNextPressThenDream()
     {
         var l = Load(playedBefore: false);
         Assert.True(l.introPanel.enabled);
@@ -76,7 +76,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J2_ReturningPlayerStartsInTheDream()
+    public void ReturningPlayerStartsInTheDream()
     {
         var l = Load();
         Assert.Equal("Idle_Dream", State(l));
@@ -84,7 +84,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J3_DreamAndNightmareAlternate()
+    public void DreamAndNightmareAlternate()
     {
         var l = Load();
         StopEnemy(l);
@@ -109,7 +109,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J3_AKeyTheSceneGivesAsCurrentSwitchesWithThePhases()
+    public void AKeyTheSceneGivesAsCurrentSwitchesWithThePhases()
     {
         Load();
         var build = SceneManager.scenes[0];
@@ -130,7 +130,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J4_MoveFlipAndJumpOncePerLanding()
+    public void MoveFlipAndJumpOncePerLanding()
     {
         var l = Load();
         var t = l.player.transform;
@@ -151,7 +151,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J5_TouchingAKeyInTheDreamTakesIt()
+    public void TouchingAKeyInTheDreamTakesIt()
     {
         var l = Load();
         var key = l.keys[0];
@@ -163,7 +163,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J6_KeySpawnsAfterFiveSecondsAndAgainAfterAPickup()
+    public void KeySpawnsAfterFiveSecondsAndAgainAfterAPickup()
     {
         var l = Load();
         l.Play(245);
@@ -179,7 +179,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J7_EnemyHitCostsOneKeyAndBelowZeroLoses()
+    public void EnemyHitCostsOneKeyAndBelowZeroLoses()
     {
         var l = Load();
         WalkTo(l, 3.5f);
@@ -196,7 +196,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J8_EnemyChasesInTheNightmare()
+    public void EnemyChasesInTheNightmare()
     {
         var l = Load();
         l.Play(600);
@@ -208,7 +208,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J9_TenKeysOpenTheGateAndWin()
+    public void TenKeysOpenTheGateAndWin()
     {
         var l = Load();
         WalkTo(l, 9.5f);
@@ -230,7 +230,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J10_PlayClockStartsWithTheDreamAndStopsAtTheEnd()
+    public void PlayClockStartsWithTheDreamAndStopsAtTheEnd()
     {
         var l = Load(playedBefore: false);
         l.Play(100);
@@ -246,7 +246,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J11_RestartKeepsPrefsAndQuitEnds()
+    public void RestartKeepsPrefsAndQuitEnds()
     {
         var l = Load();
         Win(l);
@@ -265,7 +265,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J12_CameraZoneFollowsThePlayersBody()
+    public void CameraZoneFollowsThePlayersBody()
     {
         var l = Load();
         WalkTo(l, 5);
@@ -275,7 +275,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J13_ParallaxLayersFollowTheCamera()
+    public void ParallaxLayersFollowTheCamera()
     {
         var l = Load();
         WalkTo(l, 5);
@@ -285,7 +285,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J14_MeterFollowsTheKeysInTheMapAndTheVignetteFadesToIt()
+    public void MeterFollowsTheKeysInTheMapAndTheVignetteFadesToIt()
     {
         var l = Load();
         l.Play(1);
@@ -305,7 +305,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J15_BlurTakesExactValuesAndTransitGateShowsTheNightmare()
+    public void BlurTakesExactValuesAndTransitGateShowsTheNightmare()
     {
         var l = Load();
         var focus = l.depthOfField.focusDistance;
